@@ -1,4 +1,4 @@
-// Plays the engine's part: builds a scene from the real scripts, as a scene file would, and runs it frame by frame.
+// Plays the engine's part: builds a scene from the scripts and runs it frame by frame.
 using System;
 using UnityEngine;
 using UnityEngine.InputSystem;

@@ -114,7 +114,7 @@ public class JobTests
         Assert.Equal(("Scanned", 0), (near.sortingLayerName, near.sortingOrder));
         Assert.Equal(("Scanned", "Default", "Default"), (group.sortingLayerName, far.sortingLayerName, otherLayer.sortingLayerName));
         Engine.Step(0.05f, 100);
-        Assert.Equal(("Default", "Default", "Default"), (important.sortingLayerName, near.sortingLayerName, group.sortingLayerName));
+        Assert.Equal(("Default", 0, 1, "Default"), (important.sortingLayerName, important.sortingOrder, near.sortingOrder, group.sortingLayerName));
     }
 
     [Fact]

@@ -25,7 +25,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => active;
 
-        // A single-mode load: the current scene's objects, and so their coroutines, are unloaded.
+        // A single-mode load: the old scene's objects and coroutines go.
         public static void LoadScene(string sceneName)
         {
             active = new(sceneName);

@@ -54,7 +54,6 @@ namespace UnityEngine
         public static void LogError(object message) => Console.Error.WriteLine(message);
     }
 
-    // Stands in for the renderer: prints what it would draw.
     public static class Gizmos
     {
         public static Color color;

@@ -16,6 +16,7 @@ public class ScanEffectManager : MonoBehaviour
     private ShockWaveManager shockwaveManager;
 
     private Dictionary<GameObject, string> originalSortingLayers = new Dictionary<GameObject, string>();
+    private Dictionary<GameObject, int> originalSortingOrders = new Dictionary<GameObject, int>();
 
     void Start()
     {
@@ -109,6 +110,7 @@ public class ScanEffectManager : MonoBehaviour
         if (spriteRenderer != null)
         {
             spriteRenderer.sortingLayerName = newSortingLayer;
+            originalSortingOrders[obj] = spriteRenderer.sortingOrder;
             spriteRenderer.sortingOrder = isMoreImportant ? 2 : 0;
         }
     }
@@ -126,6 +128,7 @@ public class ScanEffectManager : MonoBehaviour
         if (spriteRenderer != null && originalSortingLayers.ContainsKey(obj))
         {
             spriteRenderer.sortingLayerName = originalSortingLayers[obj];
+            spriteRenderer.sortingOrder = originalSortingOrders[obj];
         }
     }
 
